@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace TorroFen.GodOfWar
+{
+    public enum AudioSourceObject
+    {
+        Player,
+        PlayerFoot,
+        PlayerWeapon,
+        LeftHandWeapon,
+        RightHandWeapon
+    }
+}
