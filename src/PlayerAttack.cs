@@ -629,7 +629,7 @@ public class PlayerAttack : PlayerAction
                 CommonFunctions.ApplyDamage(hit.gameObject, 30f, this.transform.position, meleeAttack.Force, meleeAttack.IsHeavyAttack);
                 _impulse.GenerateImpulse();
 
-                if (meleeAttack.SoundSource == AudioSourceObject.Body)
+                if (meleeAttack.SoundSource == AudioSourceObject.Player)
                 {
                     var player = GetComponent<PlayerController>();
                     PlayHitEffect(player.Data.MeleeHitEffect.HitEffectes, hit, obj.position);

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class PlayerAction : MonoBehaviour
+{
+    public abstract void HandleAction(PlayerController controller);
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace TorroFen.GodOfWar
+{
+    public class PlayerData : ScriptableObject
+    {
+        public float StartAnimTime;
+        public HitEffectData MeleeHitEffect;
+    }
+}
