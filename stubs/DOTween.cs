@@ -1,11 +1,12 @@
 // Stand-in for the parts of DOTween (DG.Tweening) that the game's scripts call: each tween moves its value
-// from where it is to its end over its duration, one step a frame on the Engine's frame loop.
+// from where it is to its end over its duration (by default eased OutQuad, as DOTween does), one step a frame on
+// the Engine's frame loop.
 using System;
 using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum Ease { Linear, InOutSine }
+    public enum Ease { OutQuad, InOutSine }
 
     public class Tween
     {
@@ -25,7 +26,7 @@ namespace DG.Tweening
         {
             _elapsed += Time.deltaTime;
             var progress = Math.Min(1, _elapsed / _duration);
-            _apply(_ease == Ease.InOutSine ? (1 - MathF.Cos(progress * MathF.PI)) / 2 : progress);
+            _apply(_ease == Ease.InOutSine ? (1 - MathF.Cos(progress * MathF.PI)) / 2 : 1 - (1 - progress) * (1 - progress));
             return progress >= 1;
         }
 
