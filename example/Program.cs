@@ -65,7 +65,7 @@ public class GameScene
             name = "LeviathanData", WeaponIndex = 1, WeawponAnimator = Controller("LeviathanController"),
             WeaponType = WeaponType.Levithan, WeaponAttackType = WeaponAttackType.Both,
             WeaponSlotTransform = Pose(new Vector3(0, 0, -0.1f), new Vector3(0, 0, 45)),
-            WeaponHolderTransform = Pose(new Vector3(0, 0, 0.05f), new Vector3(90, 0, 0)),
+            WeaponHolderTransform = Pose(new Vector3(0, 0, 0.05f), new Vector3(0, 0, 90)),
             WeaponHitEffects = Hits(Hit("AxeHitSpark", EnemyLayer, "AxeHit1", "AxeHit2"))
         };
         var bladeData = new WeaponData
@@ -73,7 +73,7 @@ public class GameScene
             name = "BladesOfChaosData", WeaponIndex = 2, WeawponAnimator = Controller("BladesController"),
             WeaponType = WeaponType.BladeOfChaos, WeaponAttackType = WeaponAttackType.Melee,
             WeaponSlotTransform = Pose(new Vector3(0, 0, -0.1f), new Vector3(0, 0, -45)),
-            WeaponHolderTransform = Pose(new Vector3(0, 0, 0.05f), new Vector3(90, 0, 0)),
+            WeaponHolderTransform = Pose(new Vector3(0, 0, 0.05f), new Vector3(0, 0, 90)),
             WeaponHitEffects = Hits(Hit("BladeHitFire", EnemyLayer, "BladeHit1", "BladeHit2"))
         };
         Axe = MakeWeapon<Leviathan>("Leviathan", LeviathanSlot, axeData, 1);
@@ -149,7 +149,7 @@ public class GameScene
         var weapon = node.gameObject.AddComponent<Weapon>();
         weapon.Data = data;
         weapon.WeaponUIIndex = icon;
-        weapon.AttackPoint = Node(name + "AttackPoint", node, new Vector3(0, 0.6f, 0));
+        weapon.AttackPoint = Node(name + "AttackPoint", node, new Vector3(0, 0, 0.6f));
         node.gameObject.AddComponent<AudioSource>();
         var effect = node.gameObject.AddComponent<T>();
         Serialize(effect, new { TrailRenderer = node.gameObject.AddComponent<TrailRenderer>() });
