@@ -6,7 +6,6 @@ namespace TorroFen.GodOfWar
     public class StateController : MonoBehaviour, IDamageable
     {
         public float Health = 100f;
-        public float HitReactionTime = 0.5f;
         public bool IsTakingDamage { get; private set; }
 
         public void ApplyDamage(float damage, Vector3 damageDir, Vector3 force, bool isHeavyAttack = false)
@@ -18,7 +17,7 @@ namespace TorroFen.GodOfWar
         IEnumerator HitReaction()
         {
             IsTakingDamage = true;
-            yield return new WaitForSeconds(HitReactionTime);
+            yield return new WaitForSeconds(0.5f);
             IsTakingDamage = false;
         }
     }
