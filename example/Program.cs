@@ -77,9 +77,9 @@ public class GameScene
             WeaponHitEffects = Hits(Hit("BladeHitFire", EnemyLayer, "BladeHit1", "BladeHit2"))
         };
         Axe = MakeWeapon<Leviathan>("Leviathan", LeviathanSlot, axeData, 1);
-        Axe.GlowParticle = Node("LeviathanGlow", Axe.transform, Vector3.zero).gameObject.AddComponent<ParticleSystem>();
-        Axe.TrailParticle = Node("LeviathanTrailParticle", Axe.transform, Vector3.zero).gameObject.AddComponent<ParticleSystem>();
-        Axe.CatchParticle = Node("LeviathanCatchParticle", Axe.transform, Vector3.zero).gameObject.AddComponent<ParticleSystem>();
+        Axe.GlowParticle = Particles("LeviathanGlow", Axe.transform);
+        Axe.TrailParticle = Particles("LeviathanTrailParticle", Axe.transform);
+        Axe.CatchParticle = Particles("LeviathanCatchParticle", Axe.transform);
         Axe.ThrowPower = 20;
         Axe.SwingClip = Clip("AxeSpin");
         Axe.CatchClip = Clip("AxeCatch");
@@ -89,11 +89,9 @@ public class GameScene
         axeBox.size = new Vector3(0.1f, 0.8f, 0.3f);
         LeftBlade = MakeWeapon<BladeOfChaos>("LeftBlade", LeftBladeSlot, bladeData, 2);
         RightBlade = MakeWeapon<BladeOfChaos>("RightBlade", RightBladeSlot, bladeData, 2);
-        Chains = new[] { LeftBlade, RightBlade }.Select(blade =>
-        {
-            blade.FireParticle = Node(blade.gameObject.name + "Fire", blade.transform, Vector3.zero).gameObject.AddComponent<ParticleSystem>();
-            return Node(blade.gameObject.name + "Chain", blade.transform, Vector3.zero);
-        }).ToArray();
+        LeftBlade.FireParticle = Particles("LeftBladeFire", LeftBlade.transform);
+        RightBlade.FireParticle = Particles("RightBladeFire", RightBlade.transform);
+        Chains = new[] { Node("LeftBladeChain", LeftBlade.transform, Vector3.zero), Node("RightBladeChain", RightBlade.transform, Vector3.zero) };
 
         Enemies = new[] { Enemy("Draugr", new Vector3(0, 1, 1.3f)), Enemy("FarDraugr", new Vector3(4, 1, 6)) };
         Attacks = new[]
@@ -134,6 +132,8 @@ public class GameScene
         node.localPosition = localPosition;
         return node;
     }
+
+    private static ParticleSystem Particles(string name, Transform parent) => Node(name, parent, Vector3.zero).gameObject.AddComponent<ParticleSystem>();
 
     private static GameObject Ui(string name)
     {
