@@ -59,7 +59,7 @@ public class PlayerAttack : PlayerAction
     private Vector3 _pullPosition;
     private bool _isPulling;
     private float _returnTime;
-    private bool _isChaingAnimator;
+    private bool _isChangingAnimator;
 
     public override void HandleAction(PlayerController controller)
     {
@@ -130,7 +130,7 @@ public class PlayerAttack : PlayerAction
             {
                 controller.Animator.SetFloat(PlayerAnimationConstants.CurrentWeapon, tempWeapon.Data.WeaponIndex, controller.Data.StartAnimTime, Time.deltaTime);
 
-                if (!_isChaingAnimator)
+                if (!_isChangingAnimator)
                     StartCoroutine(ChangeAnimator(controller, tempWeapon.Data.WeawponAnimator));
 
                 _currentWeapon = tempWeapon;
@@ -141,7 +141,7 @@ public class PlayerAttack : PlayerAction
         {
             controller.Animator.SetFloat(PlayerAnimationConstants.CurrentWeapon, 0f, controller.Data.StartAnimTime, Time.deltaTime);
 
-            if (!_isChaingAnimator)
+            if (!_isChangingAnimator)
                 StartCoroutine(ChangeAnimator(controller, controller.DefaultAnimator));
 
             _currentWeapon = null;
@@ -152,10 +152,10 @@ public class PlayerAttack : PlayerAction
     }
     IEnumerator ChangeAnimator(PlayerController controller, RuntimeAnimatorController animatorController)
     {
-        _isChaingAnimator = true;
+        _isChangingAnimator = true;
         yield return new WaitForSeconds(0.1f);
         controller.Animator.runtimeAnimatorController = animatorController;
-        _isChaingAnimator = false;
+        _isChangingAnimator = false;
     }
 
     private Vector3 GetQuadraticCurvePoint(float t, Vector3 p0, Vector3 p1, Vector3 p2)
