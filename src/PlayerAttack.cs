@@ -862,7 +862,7 @@ public class PlayerAttack : PlayerAction
         var leviAudio = leviathan.GetComponent<AudioSource>();
         leviAudio.loop = false;
         leviAudio.Stop();
-        leviathan.PlayCathAudio();
+        leviathan.PlayCatchAudio();
         _impulse.GenerateImpulse();
 
     }

@@ -27,7 +27,7 @@ namespace TorroFen.GodOfWar
             audio.Play();
         }
 
-        public void PlayCathAudio()
+        public void PlayCatchAudio()
         {
             GetComponent<AudioSource>().PlayOneShot(CatchClip);
         }
