@@ -680,7 +680,7 @@ public class PlayerAttack : PlayerAction
             if (CommonFunctions.IsInLayerMask(col.gameObject, hitEffects[i].HitSounds.SoundLayer))
             {
                 var hitEffect = Instantiate(hitEffects[i].HitEffect, col.ClosestPoint(point), Quaternion.identity);
-                CommonFunctions.PlayOneShotAudioClip(hitEffect.GetComponent<AudioSource>(), GodOfWarClass.PlayRandomClip(hitEffects[i].HitSounds));
+                CommonFunctions.PlayOneShotAudioClip(hitEffect.GetComponent<AudioSource>(), GodOfWarClass.GetRandomClip(hitEffects[i].HitSounds));
                 Destroy(hitEffect, 2f);
                 break;
             }

@@ -4,7 +4,7 @@ namespace TorroFen.GodOfWar
 {
     public static class GodOfWarClass
     {
-        public static AudioClip PlayRandomClip(HitSounds hitSounds)
+        public static AudioClip GetRandomClip(HitSounds hitSounds)
         {
             return hitSounds.AudioClips[Random.Range(0, hitSounds.AudioClips.Length)];
         }
