@@ -2,12 +2,12 @@ using UnityEngine;
 
 public class GameManager : MonoBehaviour
 {
-    public static GameManager Instace;
+    public static GameManager Instance;
 
     public bool mobileControl;
 
     private void Awake()
     {
-        Instace = this;
+        Instance = this;
     }
 }

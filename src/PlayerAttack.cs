@@ -169,7 +169,7 @@ public class PlayerAttack : PlayerAction
 
     private void WeaponSwitchHandler(PlayerController controller)  // Leviathan and Blade Switch
     {
-        if (GameManager.Instace.mobileControl)
+        if (GameManager.Instance.mobileControl)
         {
             if (CrossPlatformInputManager.GetButtonDown("LevitanSwitch"))
             {
@@ -321,7 +321,7 @@ public class PlayerAttack : PlayerAction
 
     private void WeaponAimAttack(PlayerController controller)
     {
-        if (GameManager.Instace.mobileControl)
+        if (GameManager.Instance.mobileControl)
         {
             if (CrossPlatformInputManager.GetButtonDown("AimAttack"))
             {
@@ -364,7 +364,7 @@ public class PlayerAttack : PlayerAction
 
     private void WeaponAim(PlayerController controller)
     {
-        if (GameManager.Instace.mobileControl)
+        if (GameManager.Instance.mobileControl)
         {
             if (CrossPlatformInputManager.GetButtonDown("Aim"))
             {
@@ -413,7 +413,7 @@ public class PlayerAttack : PlayerAction
 
     private void WeaponAttackHandler(PlayerController controller)
     {
-        if (GameManager.Instace.mobileControl)
+        if (GameManager.Instance.mobileControl)
         {
             if (CrossPlatformInputManager.GetButtonDown("Attack"))
             {
@@ -744,7 +744,7 @@ public class PlayerAttack : PlayerAction
             controller.Animator.SetBool(PlayerAnimationConstants.IsGuarding, false);
             return;
         }
-        if (GameManager.Instace.mobileControl)
+        if (GameManager.Instance.mobileControl)
         {
             if (CrossPlatformInputManager.GetButton("Shield"))
             {
