@@ -199,9 +199,9 @@ public class PlayerAttack : PlayerAction
 
     private void EquipWeapon(Transform equipWeapon, Transform weaponSlotTransform, Vector3 position, Vector3 rotation)
     {
-        equipWeapon.transform.SetParent(weaponSlotTransform);
-        equipWeapon.transform.localPosition = position;
-        equipWeapon.transform.localRotation = Quaternion.Euler(rotation);
+        equipWeapon.SetParent(weaponSlotTransform);
+        equipWeapon.localPosition = position;
+        equipWeapon.localRotation = Quaternion.Euler(rotation);
     }
 
     private void LevithanSwitch(PlayerController controller)
@@ -598,7 +598,7 @@ public class PlayerAttack : PlayerAction
 
     private void CheckForEnemies(Transform obj, PlayerMeleeAttack meleeAttack)
     {
-        if (GetComponent <PlayerController> ().IsTakingDamage)
+        if (GetComponent<PlayerController>().IsTakingDamage)
         {
             return;
         }
@@ -815,7 +815,7 @@ public class PlayerAttack : PlayerAction
         rb.collisionDetectionMode = CollisionDetectionMode.Continuous;
         leviathan.transform.parent = null;
         leviathan.transform.eulerAngles = new Vector3(0, -90 + transform.eulerAngles.y, 0);
-        leviathan.transform.transform.position += transform.right / 5;
+        leviathan.transform.position += transform.right / 5;
         rb.AddForce(Camera.main.transform.forward * leviathan.ThrowPower + transform.up * 2f, ForceMode.Impulse);
         leviathan.GetComponent<BoxCollider>().isTrigger = false;
         leviathan.TrailRenderer.emitting = true;
